@@ -232,9 +232,13 @@ namespace SimpleTrader
             Config.Save();
         }
 
+        // Held by the plug-in: a FileSystemWatcher that nothing references stops raising events once collected.
+        private FileSystemWatcher? _watcher;
+
         private void SetupWatcher()
         {
             FileSystemWatcher watcher = new FileSystemWatcher(Paths.ConfigPath, ConfigFileName);
+            _watcher = watcher;
             watcher.Changed += ReadConfigValues;
             watcher.Created += ReadConfigValues;
             watcher.Renamed += ReadConfigValues;
