@@ -126,6 +126,8 @@ namespace SimpleTrader.Tests
             Console.SetOut(TextWriter.Synchronized(log));
             try
             {
+                GC.Collect(); // the watcher must outlive a collection
+                GC.WaitForPendingFinalizers();
                 EditConfig(("Item 1 Price = 500", "Item 1 Price = 750"));
                 WaitFor(() => OpenStore().Contains("QueenBee x1 750"));
 
