@@ -141,5 +141,28 @@ namespace SimpleTrader.Tests
                 RestoreConfig(() => OpenStore() == DefaultStore);
             }
         }
+
+        [Fact]
+        public void OpeningTheStore_SetsTheSellValues_AndAnEntryThatIsOffLeavesItsPrefabsValue()
+        {
+            OpenStore();
+            Assert.Equal(5, ValueOf("Honey").m_value);
+            Assert.Equal(50, ValueOf("TrophyTheElder").m_value);
+            try
+            {
+                EditConfig(("Item 1 Toggle = On", "Item 1 Toggle = Off"));
+                WaitFor(() => SimpleTraderPlugin.V1Toggle.Value == SimpleTraderPlugin.Toggle.Off);
+                ValueOf("Honey").m_value = 0;
+                OpenStore();
+                Assert.Equal(0, ValueOf("Honey").m_value);
+            }
+            finally
+            {
+                RestoreConfig(() => SimpleTraderPlugin.V1Toggle.Value == SimpleTraderPlugin.Toggle.On);
+            }
+        }
+
+        private static ItemDrop.ItemData.SharedData ValueOf(string prefab) =>
+            ObjectDB.instance.GetItemPrefab(prefab).GetComponent<ItemDrop>().m_itemData.m_shared;
     }
 }

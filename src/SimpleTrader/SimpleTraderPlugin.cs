@@ -412,8 +412,29 @@ namespace SimpleTrader
                             ItemTen.Value, ItemTenAmount.Value, ItemTenPrice.Value, ItemTenKey.Value));
                     }
                 }
+
+                SetItemValue(V1Toggle, V1Prefab, V1Value);
+                SetItemValue(V2Toggle, V2Prefab, V2Value);
+                SetItemValue(V3Toggle, V3Prefab, V3Value);
+                SetItemValue(V4Toggle, V4Prefab, V4Value);
+                SetItemValue(V5Toggle, V5Prefab, V5Value);
+                SetItemValue(V6Toggle, V6Prefab, V6Value);
+                SetItemValue(V7Toggle, V7Prefab, V7Value);
+                SetItemValue(V8Toggle, V8Prefab, V8Value);
+                SetItemValue(V9Toggle, V9Prefab, V9Value);
+                SetItemValue(V10Toggle, V10Prefab, V10Value);
               
             }
+
+            // The trader buys an item whose value is above 0, for that many coins each.
+            private static void SetItemValue(ConfigEntry<Toggle> toggle, ConfigEntry<string> prefab, ConfigEntry<int> value)
+            {
+                if (toggle.Value == Toggle.On)
+                {
+                    ObjectDB.instance.GetItemPrefab(prefab.Value).GetComponent<ItemDrop>().m_itemData.m_shared.m_value = value.Value;
+                }
+            }
+
             private static Trader.TradeItem CreateCustomItem(string itemName, int stackSize, int price, string key)
             {
                 ItemDrop itemDrop = ObjectDB.instance.GetItemPrefab(itemName).GetComponent<ItemDrop>();
