@@ -25,7 +25,6 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; } = null!;
     }
 
     public class MonoBehaviour : Component
@@ -40,7 +39,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component, new()
         {
-            T component = new() { name = name, gameObject = this };
+            T component = new() { name = name };
             Components.Add(component);
             Send(component, "Awake");
             return component;
