@@ -221,8 +221,7 @@ namespace SimpleTrader
             V10Prefab = config("2 - Sell", "Item 10 Prefab", "TrophyTheElder", "Prefab");
             V10Value = config("2 - Sell", "Item 10 Value", 50, "Value");
 
-            Assembly assembly = Assembly.GetExecutingAssembly();
-            _harmony.PatchAll(assembly);
+            _harmony.PatchAll(Assembly.GetExecutingAssembly());
             SetupWatcher();
         }
 
@@ -328,7 +327,7 @@ namespace SimpleTrader
                 {
                     if (ItemOneKey.Value.ToLower() == "none" || ZoneSystem.instance.GetGlobalKey(ItemOneKey.Value))
                     {
-                        __result.Add(CreateCustomItem(ItemOne.Value, ItemOneAmount.Value, ItemOnePrice.Value, ItemOneKey.Value));;
+                        __result.Add(CreateCustomItem(ItemOne.Value, ItemOneAmount.Value, ItemOnePrice.Value, ItemOneKey.Value));
                     }
                     
                     
